@@ -122,6 +122,8 @@ namespace RalroTor.Tests
             Assert.Contains("入参转化失败", Refusal("not a request"));
             Assert.Contains("交易类型错误", Refusal(new { interfaceId = "13", outTradeNo = "X1" }));
             Assert.Contains("不支持此交易类型", Refusal(new { interfaceId = "13", tradeType = "sale", outTradeNo = "X1", totalFee = "100" }));
+            Assert.Contains("金额错误", Refusal(new { interfaceId = "13", tradeType = "SALE", outTradeNo = "X1", totalFee = "", buyerCode = "134567890123456789" }));
+            Assert.Contains("金额错误", Refusal(new { interfaceId = "13", tradeType = "REFUND", outTradeNo = "X1", outTradeNo_Old = "X0", totalFee = "abc" }));
             // No interfaceId means interface 12, which has no settings row.
             Assert.Contains("此接口参数未定义", Refusal(new { tradeType = "SALEQUERY", outTradeNo = "X1" }));
         }
@@ -183,6 +185,12 @@ namespace RalroTor.Tests
             Assert.Equal(5L, row["COUPONFEE_SHOP"]);
             Assert.Equal("TX1", row["TRANSACTIONID"]);
             Assert.Equal("S9", row["OUTTRADENO"]);
+
+            // A reply without coupon amounts saves them as 0.
+            Assert.True(PosDBProc.SavePaymentDetail("SALE", "WECHAT", "05", "01", "8", "ORD10", new R_Innner_Resp() { ActTotalFee = "300", TransactionId = "TX2", OutTradeNo = "S10" }, out msgInfo));
+            row = Rows("select * from POS_O2OPAY where ORDERNO='ORD10'", new { }).Rows[0];
+            Assert.Equal(0L, row["COUPONFEE"]);
+            Assert.Equal(0L, row["COUPONFEE_SHOP"]);
         }
     }
 }

@@ -329,8 +329,8 @@ namespace RalroTor.DBProc
             R_PosO2OPay respO2Opay = new R_PosO2OPay()
             {
                 actTotalFee = int.Parse(res.ActTotalFee),
-                couponFee = int.Parse(res.CouponFee),
-                couponFee_Shop = int.Parse(res.CouponFee_Shop),
+                couponFee = string.IsNullOrEmpty(res.CouponFee) ? 0 : int.Parse(res.CouponFee),
+                couponFee_Shop = string.IsNullOrEmpty(res.CouponFee_Shop) ? 0 : int.Parse(res.CouponFee_Shop),
                 transactionId = res.TransactionId,
                 outTradeNo = res.OutTradeNo
             };

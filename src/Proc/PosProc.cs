@@ -90,9 +90,12 @@ namespace RalroTor.Proc
 
             TradePayReq tradePayReq = new TradePayReq();
             object tempReqObj = null;
-            // The result of MakeRequest is ignored; the cast relies on MakeRequest creating the
-            // request type that matches TradeType.
-            MakeRequest(innerReqObj, out tempReqObj, out msgInfo);
+            // MakeRequest refuses a fee that is not a whole number; otherwise the cast relies on
+            // it creating the request type that matches TradeType.
+            if (!MakeRequest(innerReqObj, out tempReqObj, out msgInfo))
+            {
+                return false;
+            }
             tradePayReq = (TradePayReq)tempReqObj;
 
             TradePayRes tradePayRes;
@@ -152,7 +155,10 @@ namespace RalroTor.Proc
 
             TradeRefundReq tradePayReq = new TradeRefundReq();
             object tempReqObj = null;
-            MakeRequest(innerReqObj, out tempReqObj, out msgInfo);
+            if (!MakeRequest(innerReqObj, out tempReqObj, out msgInfo))
+            {
+                return false;
+            }
             tradePayReq = (TradeRefundReq)tempReqObj;
 
             TradeRefundRes tradePayRes;
@@ -189,8 +195,8 @@ namespace RalroTor.Proc
 
         #region public
         /// <summary>
-        /// Builds the provider request for the trade type. Amounts are parsed from TotalFee as int,
-        /// so a non-numeric or empty fee throws here rather than returning false.
+        /// Builds the provider request for the trade type. Amounts are parsed from TotalFee as int;
+        /// a non-numeric or empty fee returns false with msgInfo set.
         /// </summary>
         private static bool MakeRequest(P_Innner_Request reqObj
             , out object tradeReq
@@ -218,7 +224,13 @@ namespace RalroTor.Proc
                 {
                     ((TradePayReq)tradeReq).goods = CommonService.Utils.Common.JsonHelper.FromJson<List<GoodsAttach>>(reqObj.Attach);
                 }                
-                ((TradePayReq)tradeReq).transactionAmount = int.Parse(reqObj.TotalFee);
+                int totalFee;
+                if (!int.TryParse(reqObj.TotalFee, out totalFee))
+                {
+                    msgInfo = ErrorMsg.E2001("金额错误");
+                    return false;
+                }
+                ((TradePayReq)tradeReq).transactionAmount = totalFee;
             }
             else if (reqObj.TradeType.Equals(CommonData.TRADETYPE_QUERY))
             {
@@ -243,7 +255,13 @@ namespace RalroTor.Proc
                 ((TradeRefundReq)tradeReq).originalOrderId = reqObj.TransactionId_Old;
                 ((TradeRefundReq)tradeReq).merchantOrderId = reqObj.OutTradeNo_Old;                
                 ((TradeRefundReq)tradeReq).refundRequestId = reqObj.OutTradeNo;
-                ((TradeRefundReq)tradeReq).transactionAmount = int.Parse(reqObj.TotalFee);
+                int totalFee;
+                if (!int.TryParse(reqObj.TotalFee, out totalFee))
+                {
+                    msgInfo = ErrorMsg.E2001("金额错误");
+                    return false;
+                }
+                ((TradeRefundReq)tradeReq).transactionAmount = totalFee;
             }
             else if (reqObj.TradeType.Equals(CommonData.TRADETYPE_REFUNDQUERY))
             {
