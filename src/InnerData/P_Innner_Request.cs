@@ -97,7 +97,7 @@ namespace RalroTor.InnerData
             set { channelTradeNo = value; }
         }
         /// <summary>
-        /// TotalFee must parse as an int for SALE and REFUND, otherwise request building throws.
+        /// TotalFee must parse as an int for SALE and REFUND, otherwise the request is refused.
         /// </summary>
         private string totalFee;
         [JsonProperty(PropertyName = "totalFee")]
