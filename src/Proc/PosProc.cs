@@ -88,7 +88,6 @@ namespace RalroTor.Proc
             resObj = null;
             msgInfo = null;
 
-            TradePayReq tradePayReq = new TradePayReq();
             object tempReqObj = null;
             // MakeRequest refuses a fee that is not a whole number; otherwise the cast relies on
             // it creating the request type that matches TradeType.
@@ -96,13 +95,13 @@ namespace RalroTor.Proc
             {
                 return false;
             }
-            tradePayReq = (TradePayReq)tempReqObj;
+            TradePayReq tradePayReq = (TradePayReq)tempReqObj;
 
             TradePayRes tradePayRes;
             bool ret = PosBussiness.TradePay(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
             if (ret == true)
             {
-                R_Innner_Resp _Innner_Resp = new R_Innner_Resp();
+                R_Innner_Resp _Innner_Resp;
                 MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
@@ -113,16 +112,15 @@ namespace RalroTor.Proc
             resObj = null;
             msgInfo = null;
 
-            TradeQueryReq tradePayReq = new TradeQueryReq();
             object tempReqObj = null;
             MakeRequest(innerReqObj, out tempReqObj, out msgInfo);
-            tradePayReq = (TradeQueryReq)tempReqObj;
+            TradeQueryReq tradePayReq = (TradeQueryReq)tempReqObj;
 
             TradeQueryRes tradePayRes;
             bool ret = PosBussiness.TradeQuery(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
             if (ret == true)
             {
-                R_Innner_Resp _Innner_Resp = new R_Innner_Resp();
+                R_Innner_Resp _Innner_Resp;
                 MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
@@ -133,16 +131,15 @@ namespace RalroTor.Proc
             resObj = null;
             msgInfo = null;
 
-            TradeCancelReq tradePayReq = new TradeCancelReq();
             object tempReqObj = null;
             MakeRequest(innerReqObj, out tempReqObj, out msgInfo);
-            tradePayReq = (TradeCancelReq)tempReqObj;
+            TradeCancelReq tradePayReq = (TradeCancelReq)tempReqObj;
 
             TradeCancelRes tradePayRes;
             bool ret = PosBussiness.TradeCancel(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
             if (ret == true)
             {
-                R_Innner_Resp _Innner_Resp = new R_Innner_Resp();
+                R_Innner_Resp _Innner_Resp;
                 MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
@@ -153,19 +150,18 @@ namespace RalroTor.Proc
             resObj = null;
             msgInfo = null;
 
-            TradeRefundReq tradePayReq = new TradeRefundReq();
             object tempReqObj = null;
             if (!MakeRequest(innerReqObj, out tempReqObj, out msgInfo))
             {
                 return false;
             }
-            tradePayReq = (TradeRefundReq)tempReqObj;
+            TradeRefundReq tradePayReq = (TradeRefundReq)tempReqObj;
 
             TradeRefundRes tradePayRes;
             bool ret = PosBussiness.TradeRefund(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
             if (ret == true)
             {
-                R_Innner_Resp _Innner_Resp = new R_Innner_Resp();
+                R_Innner_Resp _Innner_Resp;
                 MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
@@ -176,16 +172,15 @@ namespace RalroTor.Proc
             resObj = null;
             msgInfo = null;
 
-            TradeRefundQueryReq tradePayReq = new TradeRefundQueryReq();
             object tempReqObj = null;
             MakeRequest(innerReqObj, out tempReqObj, out msgInfo);
-            tradePayReq = (TradeRefundQueryReq)tempReqObj;
+            TradeRefundQueryReq tradePayReq = (TradeRefundQueryReq)tempReqObj;
 
             TradeRefundQueryRes tradePayRes;
             bool ret = PosBussiness.TradeRefundQuery(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
             if (ret == true)
             {
-                R_Innner_Resp _Innner_Resp = new R_Innner_Resp();
+                R_Innner_Resp _Innner_Resp;
                 MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
@@ -204,9 +199,6 @@ namespace RalroTor.Proc
         {
             tradeReq = null;
             msgInfo = null;
-
-            // The elapsed time since 1970 computed here is not used below.
-            TimeSpan ts = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0);
 
             if (reqObj.TradeType.Equals(CommonData.TRADETYPE_SALE))
             {
