@@ -114,14 +114,14 @@ namespace RalroTor.Proc
 
             object tempReqObj = null;
             MakeRequest(innerReqObj, out tempReqObj, out msgInfo);
-            TradeQueryReq tradePayReq = (TradeQueryReq)tempReqObj;
+            TradeQueryReq tradeQueryReq = (TradeQueryReq)tempReqObj;
 
-            TradeQueryRes tradePayRes;
-            bool ret = PosBussiness.TradeQuery(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
+            TradeQueryRes tradeQueryRes;
+            bool ret = PosBussiness.TradeQuery(innerReqObj, tradeQueryReq, out tradeQueryRes, out msgInfo);
             if (ret == true)
             {
                 R_Innner_Resp _Innner_Resp;
-                MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
+                MakeResponse(innerReqObj, tradeQueryRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
             return ret;
@@ -133,14 +133,14 @@ namespace RalroTor.Proc
 
             object tempReqObj = null;
             MakeRequest(innerReqObj, out tempReqObj, out msgInfo);
-            TradeCancelReq tradePayReq = (TradeCancelReq)tempReqObj;
+            TradeCancelReq tradeCancelReq = (TradeCancelReq)tempReqObj;
 
-            TradeCancelRes tradePayRes;
-            bool ret = PosBussiness.TradeCancel(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
+            TradeCancelRes tradeCancelRes;
+            bool ret = PosBussiness.TradeCancel(innerReqObj, tradeCancelReq, out tradeCancelRes, out msgInfo);
             if (ret == true)
             {
                 R_Innner_Resp _Innner_Resp;
-                MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
+                MakeResponse(innerReqObj, tradeCancelRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
             return ret;
@@ -155,14 +155,14 @@ namespace RalroTor.Proc
             {
                 return false;
             }
-            TradeRefundReq tradePayReq = (TradeRefundReq)tempReqObj;
+            TradeRefundReq tradeRefundReq = (TradeRefundReq)tempReqObj;
 
-            TradeRefundRes tradePayRes;
-            bool ret = PosBussiness.TradeRefund(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
+            TradeRefundRes tradeRefundRes;
+            bool ret = PosBussiness.TradeRefund(innerReqObj, tradeRefundReq, out tradeRefundRes, out msgInfo);
             if (ret == true)
             {
                 R_Innner_Resp _Innner_Resp;
-                MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
+                MakeResponse(innerReqObj, tradeRefundRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
             return ret;
@@ -174,14 +174,14 @@ namespace RalroTor.Proc
 
             object tempReqObj = null;
             MakeRequest(innerReqObj, out tempReqObj, out msgInfo);
-            TradeRefundQueryReq tradePayReq = (TradeRefundQueryReq)tempReqObj;
+            TradeRefundQueryReq tradeRefundQueryReq = (TradeRefundQueryReq)tempReqObj;
 
-            TradeRefundQueryRes tradePayRes;
-            bool ret = PosBussiness.TradeRefundQuery(innerReqObj, tradePayReq, out tradePayRes, out msgInfo);
+            TradeRefundQueryRes tradeRefundQueryRes;
+            bool ret = PosBussiness.TradeRefundQuery(innerReqObj, tradeRefundQueryReq, out tradeRefundQueryRes, out msgInfo);
             if (ret == true)
             {
                 R_Innner_Resp _Innner_Resp;
-                MakeResponse(innerReqObj, tradePayRes, out _Innner_Resp, out msgInfo);
+                MakeResponse(innerReqObj, tradeRefundQueryRes, out _Innner_Resp, out msgInfo);
                 resObj = _Innner_Resp;
             }
             return ret;
@@ -315,65 +315,65 @@ namespace RalroTor.Proc
                 }
                 else if (tradeType.Equals(CommonData.TRADETYPE_QUERY))
                 {
-                    TradeQueryRes _TradePayRes = (TradeQueryRes)resObj;
+                    TradeQueryRes _TradeQueryRes = (TradeQueryRes)resObj;
 
                     // Query replies need a second check: the call can succeed while the queried
                     // trade itself failed. Both "00" and "0" count as success.
-                    if (_TradePayRes.queryResCode.Replace(" ", "") != "00"
-                        && _TradePayRes.queryResCode.Replace(" ", "") != "0")
+                    if (_TradeQueryRes.queryResCode.Replace(" ", "") != "00"
+                        && _TradeQueryRes.queryResCode.Replace(" ", "") != "0")
                     {
                         _Innner_Resp.Status = "0";
                         _Innner_Resp.ReturnCode = "-1";
-                        _Innner_Resp.ReturnMsg = _TradePayRes.queryResDesc;
+                        _Innner_Resp.ReturnMsg = _TradeQueryRes.queryResDesc;
                     }
                     else
                     {
                         strChannelType = "";
 
-                        _Innner_Resp.PayTime = _TradePayRes.originalTransactionTime;
-                        _Innner_Resp.ActTotalFee = _TradePayRes.originalTransactionAmount.ToString();
-                        _Innner_Resp.OutTradeNo = _TradePayRes.merchantOrderId;
-                        _Innner_Resp.TransactionId = _TradePayRes.orderId;
-                        _Innner_Resp.CouponFee = _TradePayRes.totalDiscountAmount.ToString();
-                        _Innner_Resp.ChannelTradeNo = _TradePayRes.thirdPartyOrderId;
+                        _Innner_Resp.PayTime = _TradeQueryRes.originalTransactionTime;
+                        _Innner_Resp.ActTotalFee = _TradeQueryRes.originalTransactionAmount.ToString();
+                        _Innner_Resp.OutTradeNo = _TradeQueryRes.merchantOrderId;
+                        _Innner_Resp.TransactionId = _TradeQueryRes.orderId;
+                        _Innner_Resp.CouponFee = _TradeQueryRes.totalDiscountAmount.ToString();
+                        _Innner_Resp.ChannelTradeNo = _TradeQueryRes.thirdPartyOrderId;
                         _Innner_Resp.Status = "1";
-                        _Innner_Resp.ChannelTypeName = _TradePayRes.thirdPartyName;
+                        _Innner_Resp.ChannelTypeName = _TradeQueryRes.thirdPartyName;
                     }
                 }
                 else if (tradeType.Equals(CommonData.TRADETYPE_CANCEL))
                 {
-                    TradeCancelRes _TradePayRes = (TradeCancelRes)resObj;
+                    TradeCancelRes _TradeCancelRes = (TradeCancelRes)resObj;
 
-                    _Innner_Resp.PayTime = _TradePayRes.transactionDateWithYear + _TradePayRes.transactionTime;
-                    _Innner_Resp.ActTotalFee = _TradePayRes.transactionAmount.ToString();
-                    _Innner_Resp.TransactionId = _TradePayRes.retrievalRefNum;
-                    _Innner_Resp.ChannelTypeName = _TradePayRes.thirdPartyName;
+                    _Innner_Resp.PayTime = _TradeCancelRes.transactionDateWithYear + _TradeCancelRes.transactionTime;
+                    _Innner_Resp.ActTotalFee = _TradeCancelRes.transactionAmount.ToString();
+                    _Innner_Resp.TransactionId = _TradeCancelRes.retrievalRefNum;
+                    _Innner_Resp.ChannelTypeName = _TradeCancelRes.thirdPartyName;
                 }
                 else if (tradeType.Equals(CommonData.TRADETYPE_REFUND))
                 {
-                    TradeRefundRes _TradePayRes = (TradeRefundRes)resObj;
+                    TradeRefundRes _TradeRefundRes = (TradeRefundRes)resObj;
 
-                    _Innner_Resp.PayTime = _TradePayRes.transactionDateWithYear + _TradePayRes.transactionTime;
-                    _Innner_Resp.ActTotalFee = _TradePayRes.refundInvoiceAmount;
-                    _Innner_Resp.TransactionId = _TradePayRes.retrievalRefNum;
-                    _Innner_Resp.ChannelTypeName = _TradePayRes.thirdPartyName;
+                    _Innner_Resp.PayTime = _TradeRefundRes.transactionDateWithYear + _TradeRefundRes.transactionTime;
+                    _Innner_Resp.ActTotalFee = _TradeRefundRes.refundInvoiceAmount;
+                    _Innner_Resp.TransactionId = _TradeRefundRes.retrievalRefNum;
+                    _Innner_Resp.ChannelTypeName = _TradeRefundRes.thirdPartyName;
                 }
                 else if (tradeType.Equals(CommonData.TRADETYPE_REFUNDQUERY))
                 {
-                    TradeRefundQueryRes _TradePayRes = (TradeRefundQueryRes)resObj;
+                    TradeRefundQueryRes _TradeRefundQueryRes = (TradeRefundQueryRes)resObj;
 
-                    if (_TradePayRes.queryResCode.Replace(" ", "") != "00"
-                        && _TradePayRes.queryResCode.Replace(" ", "") != "0")
+                    if (_TradeRefundQueryRes.queryResCode.Replace(" ", "") != "00"
+                        && _TradeRefundQueryRes.queryResCode.Replace(" ", "") != "0")
                     {
                         _Innner_Resp.Status = "0";
                         _Innner_Resp.ReturnCode = "-1";
-                        _Innner_Resp.ReturnMsg = _TradePayRes.queryResDesc;
+                        _Innner_Resp.ReturnMsg = _TradeRefundQueryRes.queryResDesc;
                     }
                     else
                     {
-                        _Innner_Resp.PayTime = _TradePayRes.transactionDate + _TradePayRes.transactionTime;
-                        _Innner_Resp.ActTotalFee = _TradePayRes.originalAmount;
-                        _Innner_Resp.TransactionId = _TradePayRes.origialRetrievalRefNum;
+                        _Innner_Resp.PayTime = _TradeRefundQueryRes.transactionDate + _TradeRefundQueryRes.transactionTime;
+                        _Innner_Resp.ActTotalFee = _TradeRefundQueryRes.originalAmount;
+                        _Innner_Resp.TransactionId = _TradeRefundQueryRes.origialRetrievalRefNum;
                     }
                 }
 
