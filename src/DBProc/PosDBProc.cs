@@ -34,7 +34,7 @@ namespace RalroTor.DBProc
             StringBuilder strSql = new StringBuilder();
             try
             {
-                object param = new object();
+                object param;
                 strSql.Append("select ID,NAME,APPKEY,APPSECRET,URL,VAL1,VAL2,VAL3,VAL4,VAL5,VAL6 from POS_INTERFACE WHERE ID=:ID ");
                 if (!string.IsNullOrEmpty(reqObj.Sktno))
                 {
@@ -111,7 +111,7 @@ namespace RalroTor.DBProc
             StringBuilder strSql = new StringBuilder();
             try
             {
-                object param = new object();
+                object param;
                 strSql.Append("select ID,NAME,APPKEY,APPSECRET,URL,VAL1,VAL2,VAL3,VAL4,VAL5,VAL6 from POS_INTERFACE WHERE ID=:ID ");
                 strSql.Append(" AND APPKEY=:APPKEY ");
 
@@ -198,10 +198,8 @@ namespace RalroTor.DBProc
             StringBuilder strSql = new StringBuilder();
             try
             {
-                object param = new object();
+                object param;
 
-                // This clears a builder that was just created, so it has no effect on the query.
-                strSql.Length = 0;
                 strSql.Append(" update POS_INTERFACE set VAL5=:VAL5,VAL6=:VAL6 ");
                 strSql.Append(" WHERE ID=:ID AND APPKEY=:APPKEY");
 
